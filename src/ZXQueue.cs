@@ -558,6 +558,10 @@ namespace ZXApp
             if ((count - j) > 25)
                 return 10;
 
+            // No sample after the calm run: the hand is still hovering, with no direction yet.
+            if (j == count)
+                return 10;
+
             if (j >= (count -1))
             {
                 /* only left the inital sample */
@@ -599,9 +603,8 @@ namespace ZXApp
                 k++;
 
             }
-            // If the first exit sample has energy below 32, k stays 0 and this reads x[-1], which
-            // throws.
-            r = x[k - 1];
+            // If the first exit sample has energy below 32, k stays 0 and r is read as 0.
+            r = k > 0 ? x[k - 1] : 0;
             if (k <= 2)
             {
                 // try compensating for possible missed sample due 
