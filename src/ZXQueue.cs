@@ -699,16 +699,16 @@ namespace ZXApp
                 // Slope over d2 treats range[0] as a function of range[1].
                 slope = (double)((double)k * sxy - (double)sx * sy);
                 slope /= d2;
-                if (slope < 1.0)
+                if (slope < 0.2)
                 {
                     return HOV_LEFT;
                 }
-                else if (slope > 1.0)
+                else if (slope > 0.8)
                 {
                     return HOV_UP;
                 }
 
-                // Reached only when the slope is exactly 1.0.
+                // As above, reached only for slopes from 0.2 to 0.8.
                 if (slope * 64 / rsum < 2.0)
                     return HOV_LEFT;
                 else

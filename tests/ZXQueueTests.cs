@@ -248,6 +248,8 @@ namespace ZXApp.Tests
         {
             Assert.Equal(3, hover(25, 100, 80, 100, 60, 100, 40).testHover());
             Assert.Equal(5, hover(25, 90, 91, 70, 74, 50, 56).testHover());
+            // Up with the right range spreading more than the left: the mirror of the case above.
+            Assert.Equal(5, hover(25, 91, 90, 74, 70, 56, 50).testHover());
 
             // One exit sample far right.
             ZXQueue zxq = hover(25, 20, 180);
