@@ -352,7 +352,7 @@ namespace ZXApp
         public Boolean testLeftSwipe()
         {
             int i, count = q.Count<ZXSample>(), bigdips=0;
-            double x_ths, delta;
+            double delta;
             GestSpeed = 0;
             if (count < 2)
             {
@@ -364,8 +364,6 @@ namespace ZXApp
                 return false;
             }
         
-            x_ths = 0.10;
-
             /* Test leftright movement */
             double totalxdelta=0;
             Boolean lookForX = false;
@@ -390,7 +388,7 @@ namespace ZXApp
                     
                // Steps to the right beyond the threshold are not added to the total; three of them
                // with the hand present reject the swipe.
-               if (delta > x_ths)
+               if (delta > SWIPE_THS)
                {
                    if (getEnergy(i) > 32)
                    {
@@ -427,7 +425,7 @@ namespace ZXApp
         public Boolean testRightSwipe()
         {
             int i, count = q.Count<ZXSample>(), bigdips=0;
-            double x_ths, delta;
+            double delta;
             GestSpeed = 0;
             if (count < 2)
             {
@@ -441,8 +439,6 @@ namespace ZXApp
 
             if (getX(0) > -0.25)
                 return false;
-
-            x_ths = 0.10;
 
             /* Test leftright movement */
             double totalxdelta = 0;
@@ -463,7 +459,7 @@ namespace ZXApp
 
                delta = getX(i) - getX(i - 1);
                 
-               if (delta < -x_ths)
+               if (delta < -SWIPE_THS)
                {
                    if (getEnergy(i) > 32)
                    {
