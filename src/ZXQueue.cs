@@ -657,7 +657,7 @@ namespace ZXApp
                 sy += r2[k];
                 sx2 += r1[k] * r1[k];
                 sy2 += r2[k] * r2[k];
-                rsum = rsum + ((double)r2[k] - (double)r1[k]);
+                rsum = rsum + (r2[k] - r1[k]);
                 k++;
 
             }
@@ -674,7 +674,7 @@ namespace ZXApp
                 {
                     // Least-squares slope of range[1] on range[0]; a small slope means range[1]
                     // stayed flat while range[0] changed.
-                    slope = (double)((double)k * sxy - (double)sx * sy);
+                    slope = k * sxy - sx * sy;
                     slope /= d1;
 
                     if (slope < 0.2)
@@ -693,7 +693,7 @@ namespace ZXApp
                         return HOV_UP;
                 }
                 // Slope over d2 treats range[0] as a function of range[1].
-                slope = (double)((double)k * sxy - (double)sx * sy);
+                slope = k * sxy - sx * sy;
                 slope /= d2;
                 if (slope < 0.2)
                 {

@@ -67,7 +67,7 @@ namespace ZXApp
             // With a zero or negative total, x keeps its previous value (0 for a new sample).
             if (total > 0)
             {
-                x = (double)(range[1] - range[0]) / (total);
+                x = (range[1] - range[0]) / total;
             }
             total /= 2;
             // Capping the mean range at 240 keeps sqrt(256 - total) at 4 or more, so z stays at 0
