@@ -107,8 +107,8 @@ namespace ZXApp
             {
                 return 0;
             }
-            double range_var = zx1.range[0] - zx2.range[0];
-            double x_var = zx1.range[1] - zx2.range[1];
+            double range0_diff = zx1.range[0] - zx2.range[0];
+            double range1_diff = zx1.range[1] - zx2.range[1];
             // A zero or negative sum would divide by zero or flip the sign. Initial ranges of -1
             // can make it negative.
             double tot_range = zx1.range[0] + zx2.range[0] + zx1.range[1] + zx2.range[1];
@@ -118,8 +118,7 @@ namespace ZXApp
             }
 
             // Example: ranges (10,20) against (12,16) give (4+16)/58, about 0.34.
-            double ret_var = (range_var * range_var + x_var * x_var) / tot_range;
-            return ret_var;
+            return (range0_diff * range0_diff + range1_diff * range1_diff) / tot_range;
         }
 
         public int getLastRange(int r)
